@@ -12,5 +12,16 @@ namespace ForestFirePreventionGeography.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data.xml")]
+        public string DataFile {
+            get {
+                return ((string)(this["DataFile"]));
+            }
+            set {
+                this["DataFile"] = value;
+            }
+        }
     }
 }
