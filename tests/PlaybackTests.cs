@@ -1,0 +1,70 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using Xunit;
+
+namespace ForestFirePreventionGeography.Tests
+{
+    public class PlaybackTests : FormTest
+    {
+        private PlayerControl Player()
+        {
+            return Form.Controls.OfType<PlayerControl>().FirstOrDefault();
+        }
+
+        private static void ClickBottom(PlayerControl player, double cell)
+        {
+            Click(player, (int)(player.Width / 8 * cell), player.Height - player.Height / 16);
+        }
+
+        [Fact]
+        public void APickedRecordPlaysBesideTheDeviceAndClosesAtItsEnd()
+        {
+            PickTodaysRecord(Device, 0);    // 2 s long
+            ClickDeviceButton(DevicePoint, true);
+
+            PlayerControl player = Player();
+            Assert.True(player.Visible);
+            Assert.Equal(new Point(DevicePoint.X + 100, DevicePoint.Y - player.Height - 100), player.Location);
+            Assert.Equal(Area, player.Area);
+            Assert.Equal(Device, player.Device);
+            Assert.True(PumpUntil(() => player.PlayedTime > TimeSpan.Zero));
+            Assert.True(PumpUntil(() => !player.Visible));
+        }
+
+        [Fact]
+        public void NothingPlaysWithoutAPickedTimeOfThatDevice()
+        {
+            Form.SetCalendarDevice(Area, Device);
+            ClickDeviceButton(DevicePoint, true);
+            Assert.Null(Player());
+
+            PickTodaysRecord(Device, 0);
+            ClickDeviceButton(new Point(1050, 650), true);    // 楼顶大镜头2
+            Assert.Null(Player());
+        }
+
+        [Fact]
+        public void PlayerButtonsPauseContinueAndChangeSpeedWithinLimits()
+        {
+            PickTodaysRecord(Device, 1);    // 60 s long
+            ClickDeviceButton(DevicePoint, true);
+            PlayerControl player = Player();
+            Click(player, player.Width / 2, player.Height / 2);    // the first click only wakes the player
+
+            ClickBottom(player, 0.5);
+            TimeSpan paused = player.PlayedTime;
+            Pump(300);
+            Assert.Equal(paused, player.PlayedTime);
+            ClickBottom(player, 0.5);
+            Assert.True(PumpUntil(() => player.PlayedTime > paused));
+
+            for (int i = 0; i < 6; i++)
+                ClickBottom(player, 3.5);
+            Assert.Equal(4, player.Speed);
+            for (int i = 0; i < 10; i++)
+                ClickBottom(player, 4.5);
+            Assert.Equal(-4, player.Speed);
+        }
+    }
+}
