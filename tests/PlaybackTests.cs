@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Xunit;
 
 namespace ForestFirePreventionGeography.Tests
@@ -65,6 +67,23 @@ namespace ForestFirePreventionGeography.Tests
             for (int i = 0; i < 10; i++)
                 ClickBottom(player, 4.5);
             Assert.Equal(-4, player.Speed);
+        }
+
+        [Fact]
+        public void CalendarArrowsChangeTheMonthAndBoldTheDaysWithRecordings()
+        {
+            Form.SetCalendarDevice(Area, "楼顶大镜头2");
+            MonthlyCalendar calendar = Child<MonthlyCalendar>();
+            var bold = (List<int>)typeof(MonthlyCalendar).GetField("listBoldDates", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(calendar);
+            int months = 2026 * 12 + 12 - (DateTime.Today.Year * 12 + DateTime.Today.Month);
+            for (int i = 0; i < Math.Abs(months); i++)
+                Click(calendar, months > 0 ? 285 : 105, 10);
+
+            Pump(200);
+            Assert.Equal(new[] { 3 }, bold);    // December 2026 in Data.xml
+            Click(calendar, 285, 10);
+            Pump(200);
+            Assert.Empty(bold);
         }
     }
 }
