@@ -150,7 +150,6 @@ namespace ForestFirePreventionGeography
         protected override void OnMouseUp(MouseEventArgs e)
         {
             isDragging = false;
-            offPoint = new Point();
             base.OnMouseUp(e);
         }
 
