@@ -100,6 +100,7 @@ namespace ForestFirePreventionGeography
         private void UpdateHawEye()
         {
             hawEye.SetVisualInfo(new Rectangle(Point.Empty, MapSize), VisibleRect);
+            hawEye.Invalidate();    // 拖动鹰眼框时 SetVisualInfo 不重绘
         }
 
         private void timerAngle_Tick(object sender, EventArgs e)

@@ -80,6 +80,20 @@ namespace ForestFirePreventionGeography.Tests
         }
 
         [Fact]
+        public void DraggingTheHawkEyeFrameMovesTheMapAndRepaintsTheFrame()
+        {
+            HawEyeControl hawEye = Child<HawEyeControl>();
+            bool repainted = false;
+            hawEye.Invalidated += delegate { repainted = true; };
+
+            Mouse(hawEye, "MouseDown", 50, 50);
+            Mouse(hawEye, "MouseMove", 60, 60);
+
+            Assert.NotEqual(DevicePoint, Form.MapToClient(DevicePoint));
+            Assert.True(repainted);
+        }
+
+        [Fact]
         public void DeviceListUnfoldsAreasAndCentresThePickedDevice()
         {
             DeviceList list = Child<DeviceList>();
