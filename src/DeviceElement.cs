@@ -105,13 +105,13 @@ namespace ForestFirePreventionGeography
             parent.Paint += new PaintEventHandler(parent_Paint);
             this.area = area;
             this.device = device;
-            _MaxRadius = (int)((float)(high * 3) / parent.MapScale);    // 3倍镜
 
             parent.MouseClick += new MouseEventHandler(MouseClick);
 
             mangement = new DeviceManagement(parent, area, device);
             location = mangement.Location;
             high = mangement.High;
+            _MaxRadius = (int)((float)(high * 3) / parent.MapScale);    // 3倍镜
 
         }
 

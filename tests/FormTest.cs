@@ -99,13 +99,13 @@ namespace ForestFirePreventionGeography.Tests
         }
 
         /// <summary>
-        /// Clicks a device's left (video) or right (player) blue button on the map.
+        /// Clicks a device's left (video) or right (player) blue button on the map, on its circle of radius high * 3 / MapScale.
         /// </summary>
-        protected void ClickDeviceButton(Point mapPoint, bool right)
+        protected void ClickDeviceButton(Point mapPoint, bool right, int high = 500)
         {
             Pump(100);
             Point pt = Form.MapToClient(mapPoint);
-            int r = (int)(100 * Form.Times);
+            int r = (int)(high * 3 / Form.MapScale * Form.Times);
             Click(Form, right ? pt.X + r - r / 4 : pt.X - r + r / 4, pt.Y - r - r / 4);
         }
 

@@ -42,7 +42,7 @@ namespace ForestFirePreventionGeography.Tests
             Assert.Null(Player());
 
             PickTodaysRecord(Device, 0);
-            ClickDeviceButton(new Point(1050, 650), true);    // 楼顶大镜头2
+            ClickDeviceButton(new Point(1050, 650), true, 400);    // 楼顶大镜头2
             Assert.Null(Player());
         }
 

@@ -41,6 +41,19 @@ namespace ForestFirePreventionGeography.Tests
         }
 
         [Fact]
+        public void EachDevicesButtonsAndVideoSitOnItsOwnCircle()
+        {
+            ClickDeviceButton(new Point(1050, 650), false, 400);    // 楼顶大镜头2: radius 80, not 100
+            VideoControl video = Video("楼顶大镜头2");
+            Assert.True(video.Visible);
+
+            var devices = (List<DeviceElement>)typeof(FormMain).GetField("devices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+            var button = (Rectangle)typeof(DeviceElement).GetField("rectOpenVideoBtn", BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(devices.First(d => d.Device == "楼顶大镜头2"));
+            Assert.Equal(new Point(video.Right, video.Bottom), new Point(button.Left, button.Bottom));
+        }
+
+        [Fact]
         public void DraggingInThePictureTurnsTheCameraAndTheViewSectorFollows()
         {
             VideoControl video = OpenVideo();
