@@ -16,6 +16,12 @@ namespace ForestFirePreventionGeography.Tests
             return Video(Device);
         }
 
+        private DeviceElement Element(string device)
+        {
+            var devices = (List<DeviceElement>)typeof(FormMain).GetField("devices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
+            return devices.First(d => d.Device == device);
+        }
+
         private static Point BottomButton(VideoControl video, int index)
         {
             return new Point(video.Width / 16 + index * video.Width / 8, video.Height - video.Height / 16);
@@ -47,9 +53,8 @@ namespace ForestFirePreventionGeography.Tests
             VideoControl video = Video("楼顶大镜头2");
             Assert.True(video.Visible);
 
-            var devices = (List<DeviceElement>)typeof(FormMain).GetField("devices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
             var button = (Rectangle)typeof(DeviceElement).GetField("rectOpenVideoBtn", BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(devices.First(d => d.Device == "楼顶大镜头2"));
+                .GetValue(Element("楼顶大镜头2"));
             Assert.Equal(new Point(video.Right, video.Bottom), new Point(button.Left, button.Bottom));
         }
 
@@ -61,8 +66,7 @@ namespace ForestFirePreventionGeography.Tests
             short right = video.nUDHorizon;
             Assert.InRange(right, 1, 90);
 
-            var devices = (List<DeviceElement>)typeof(FormMain).GetField("devices", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Form);
-            DeviceElement element = devices.First(d => d.Device == Device);
+            DeviceElement element = Element(Device);
             Assert.True(PumpUntil(() => element.VideoHorizon == right));
 
             Drag(video, -40, 0);
