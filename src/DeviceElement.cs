@@ -153,8 +153,10 @@ namespace ForestFirePreventionGeography
             Point pt = this.parent.MapToClient(location);
             float r = _MaxRadius * this.parent.Times;
             RectangleF pr = new RectangleF(pt.X - r, pt.Y - r, r * 2, r * 2);
-            G.FillEllipse(new SolidBrush(Color.FromArgb(100, Color.Yellow)), pr);
-            G.DrawEllipse(new Pen(Color.Lime, 2), pr);
+            using (Brush brush = new SolidBrush(Color.FromArgb(100, Color.Yellow)))
+                G.FillEllipse(brush, pr);
+            using (Pen pen = new Pen(Color.Lime, 2))
+                G.DrawEllipse(pen, pr);
             Rectangle re = new Rectangle(pt.X - 5, pt.Y - 5, 10, 10);
             G.FillEllipse(Brushes.Lime, re);
             this.DrawVideoRegion(G, pt, (float)high/parent.MapScale, this.videoHorizon, this.videoVertical, 3, this.parent.Times,
@@ -213,18 +215,22 @@ namespace ForestFirePreventionGeography
             //
             // 近端矩形
             RectangleF recNear = new RectangleF(point.X - xNear * times, point.Y - xNear * times, xNear * 2 * times, xNear * 2 * times);
-            G.DrawEllipse(new Pen(colorDraw, 2), recNear);
+            using (Pen pen = new Pen(colorDraw, 2))
+                G.DrawEllipse(pen, recNear);
 
             GraphicsPath region = new GraphicsPath();
             region.AddArc(recNear, XStart, halfHorizon * 2);
 
             RectangleF recFar = new RectangleF(point.X - xFar * times, point.Y - xFar * times, xFar * 2 * times, xFar * 2 * times);
-            G.DrawEllipse(new Pen(colorDraw, 2), recFar);
+            using (Pen pen = new Pen(colorDraw, 2))
+                G.DrawEllipse(pen, recFar);
 
             region.AddArc(recFar, XEnd, -halfHorizon * 2);
             region.CloseAllFigures();
 
-            G.FillPath(new SolidBrush(colorFill), region);
+            using (Brush brush = new SolidBrush(colorFill))
+                G.FillPath(brush, region);
+            region.Dispose();
         }
 
         /// <summary>

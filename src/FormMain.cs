@@ -47,7 +47,8 @@ namespace ForestFirePreventionGeography
             deviceList.Bounds = new Rectangle(0, 0, 130, 300);
             hawEye.Bounds = new Rectangle(ClientSize.Width - 200, 0, 200, 150);
             hawEye.Anchor = AnchorStyles.Top | AnchorStyles.Right;
-            hawEye.InitHawEye(this, new Bitmap(Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "minimap", "MiniMap.jpg"))), devicesPt, MapSize);
+            using (Image miniMap = Image.FromFile(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "minimap", "MiniMap.jpg")))
+                hawEye.InitHawEye(this, new Bitmap(miniMap), devicesPt, MapSize);
             calendar.Bounds = new Rectangle(ClientSize.Width - 300, ClientSize.Height - AsixHeight - 181, 300, 181);
             calendar.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             Controls.AddRange(new System.Windows.Forms.Control[] { deviceList, hawEye, calendar });
@@ -100,7 +101,6 @@ namespace ForestFirePreventionGeography
         private void UpdateHawEye()
         {
             hawEye.SetVisualInfo(new Rectangle(Point.Empty, MapSize), VisibleRect);
-            hawEye.Invalidate();    // 拖动鹰眼框时 SetVisualInfo 不重绘
         }
 
         private void timerAngle_Tick(object sender, EventArgs e)

@@ -17,6 +17,8 @@ namespace ForestFirePreventionGeography
             {
                 components.Dispose();
             }
+            if (disposing)
+                newFont.Dispose();
             base.Dispose(disposing);
         }
 

@@ -112,6 +112,8 @@ namespace ForestFirePreventionGeography
             DrawCurShow(p);
             ShowTimeList(p);
             g.DrawImage(tmp, 0, 0);
+            p.Dispose();
+            tmp.Dispose();
         }
 
         protected override void OnMouseClick(MouseEventArgs e)
@@ -191,7 +193,7 @@ namespace ForestFirePreventionGeography
             {
                 foreach (DateTime dt in BoldedDates)
                 {
-                    if (dt >= first && dt <= last)
+                    if (dt.Date >= first.Date && dt.Date <= last.Date)
                     {
                         listBoldDates.Add(dt.Day);
                         rectBold = rectsCell[start + dt.Day - 1];

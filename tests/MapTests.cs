@@ -89,8 +89,13 @@ namespace ForestFirePreventionGeography.Tests
             Mouse(hawEye, "MouseDown", 50, 50);
             Mouse(hawEye, "MouseMove", 60, 60);
 
-            Assert.NotEqual(DevicePoint, Form.MapToClient(DevicePoint));
+            Point dragged = Form.MapToClient(DevicePoint);
+            Assert.NotEqual(DevicePoint, dragged);
             Assert.True(repainted);
+
+            Mouse(hawEye, "MouseUp", 60, 60);       // the click of the release does not move the frame again
+            Mouse(hawEye, "MouseClick", 60, 60);
+            Assert.Equal(dragged, Form.MapToClient(DevicePoint));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using Xunit;
@@ -14,8 +15,12 @@ namespace ForestFirePreventionGeography.Tests
             return Form.Controls.OfType<PlayerControl>().FirstOrDefault();
         }
 
+        /// <summary>
+        /// A button of the player answers to a second click soon after the first.
+        /// </summary>
         private static void ClickBottom(PlayerControl player, double cell)
         {
+            Click(player, (int)(player.Width / 8 * cell), player.Height - player.Height / 16);
             Click(player, (int)(player.Width / 8 * cell), player.Height - player.Height / 16);
         }
 
@@ -52,7 +57,6 @@ namespace ForestFirePreventionGeography.Tests
             PickTodaysRecord(Device, 1);    // 60 s long
             ClickDeviceButton(DevicePoint, true);
             PlayerControl player = Player();
-            Click(player, player.Width / 2, player.Height / 2);    // the first click only wakes the player
 
             ClickBottom(player, 0.5);
             TimeSpan paused = player.PlayedTime;
@@ -72,6 +76,10 @@ namespace ForestFirePreventionGeography.Tests
         [Fact]
         public void CalendarArrowsChangeTheMonthAndBoldTheDaysWithRecordings()
         {
+            DataSet ds = new DataSet();
+            ds.ReadXml(DataFile);
+            ds.Tables["Record"].Rows.Add(Area, "楼顶大镜头2", "2026-12-01T00:00:00", "30");    // at midnight on the first
+            ds.WriteXml(DataFile);
             Form.SetCalendarDevice(Area, "楼顶大镜头2");
             MonthlyCalendar calendar = Child<MonthlyCalendar>();
             var bold = (List<int>)typeof(MonthlyCalendar).GetField("listBoldDates", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(calendar);
@@ -80,7 +88,7 @@ namespace ForestFirePreventionGeography.Tests
                 Click(calendar, months > 0 ? 285 : 105, 10);
 
             Pump(200);
-            Assert.Equal(new[] { 3 }, bold);    // December 2026 in Data.xml
+            Assert.Equal(new[] { 1, 3 }, bold.OrderBy(day => day));    // December 2026: the 3rd in Data.xml
             Click(calendar, 285, 10);
             Pump(200);
             Assert.Empty(bold);

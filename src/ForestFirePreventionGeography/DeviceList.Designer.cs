@@ -10,6 +10,8 @@ namespace ForestFirePreventionGeography
             {
                 components.Dispose();
             }
+            if (disposing)
+                newFont.Dispose();
             base.Dispose(disposing);
         }
 

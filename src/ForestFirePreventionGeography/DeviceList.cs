@@ -117,7 +117,7 @@ namespace ForestFirePreventionGeography
                     }
                     else
                     {
-                        g.DrawString("+", newFont, Brushes.Black, nodes[i].nodeRect.Location);
+                        g.DrawString(nodes[i].IsExpand ? "-" : "+", newFont, Brushes.Black, nodes[i].nodeRect.Location);
                         g.DrawString(nodes[i].area, newFont, Brushes.Black, nodes[i].nodeRect.X + NodeChildWidth, nodes[i].nodeRect.Y);
                     }
                 }

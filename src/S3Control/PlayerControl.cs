@@ -85,12 +85,15 @@ namespace ForestFirePreventionGeography
             {
                 // 再次点击
                 TimeSpan diff = DateTime.Now - clickTime;
-                if (diff.Milliseconds < SystemInformation.DoubleClickTime * 5)
+                if (diff.TotalMilliseconds < SystemInformation.DoubleClickTime * 5)
                 {
                     Point pt = e.Location;
                     header.HitTest(pt);
                     function.HitTest(pt);
+                    isClicked = false;
                 }
+                else
+                    clickTime = DateTime.Now;
             }
             else
             {
@@ -189,6 +192,8 @@ namespace ForestFirePreventionGeography
             {
                 components.Dispose();
             }
+            if (disposing)
+                parent_frm.Paint -= new PaintEventHandler(parent_Paint);
             base.Dispose(disposing);
         }
 

@@ -18,6 +18,7 @@ namespace ForestFirePreventionGeography.Control
             = new Dictionary<string, Dictionary<string, Point>>();
 
         private bool isMouseDown = false;
+        private bool isDragged = false;//本次按下后拖动过鹰眼框
         private Point ptDown = new Point();//记录鼠标按下的位置
         private IContainer components = null;
 
@@ -59,6 +60,7 @@ namespace ForestFirePreventionGeography.Control
         {
             base.OnMouseDown(e);
             ptDown = e.Location;
+            isDragged = false;
             if (rectHawVisual.Contains(ptDown))
             {
                 isMouseDown = true;
@@ -90,6 +92,7 @@ namespace ForestFirePreventionGeography.Control
                     rectHawVisual.Y = this.Height - 2 - rectHawVisual.Height;
                 else
                     rectHawVisual.Y += offY;
+                isDragged = true;
 
                 UpdateMap();//更新主地图
             }
@@ -107,6 +110,8 @@ namespace ForestFirePreventionGeography.Control
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
+            if (isDragged)//拖动后松开不再按点击移动
+                return;
             Point ptClick = e.Location;
             int halfWidth = rectHawVisual.Width / 2;//鹰眼框宽度一半
             int halfHeight = rectHawVisual.Height / 2;//鹰眼框高度一半
@@ -126,7 +131,7 @@ namespace ForestFirePreventionGeography.Control
 
         private void UpdateMap()
         {
-            this.Update();
+            this.Invalidate();
 
             float ratioX = (float)(rectHawVisual.X + rectHawVisual.Width / 2.0f) / this.Width;
             float ratioY = (float)(rectHawVisual.Y + rectHawVisual.Height / 2.0f) / this.Height;

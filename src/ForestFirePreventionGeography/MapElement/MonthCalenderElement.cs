@@ -151,6 +151,8 @@ namespace ForestFirePreventionGeography.MapElement
             this.DrawCurShow(graph);
             ShowTimeList(graph);
             g.DrawImage(bit, 0, 0);
+            graph.Dispose();
+            bit.Dispose();
         }
         private void DrawGrid(Graphics g)
         {
@@ -199,7 +201,7 @@ namespace ForestFirePreventionGeography.MapElement
             {
                 foreach (var dt in BoldedDates)
                 {
-                    if (dt >= first && dt <= last)
+                    if (dt.Date >= first.Date && dt.Date <= last.Date)
                     {
                         listBoldDates.Add(dt.Day);      // 记下加粗的天，下边显示粗体日期的时候不再重复显示
                         rectBold = rectsCell[start + dt.Day - 1];

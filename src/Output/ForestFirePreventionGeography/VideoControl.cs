@@ -277,6 +277,7 @@ namespace ForestFirePreventionGeography
             Font ft = new Font("宋体", 6 * (frmParent.Times + 1f), FontStyle.Regular);
             g.DrawString(AreaName + " " + DeviceName, ft, Brushes.Black, header.rectHead.Location.X
                 , header.rectHead.Y + header.rectHead.Height / 4);
+            ft.Dispose();
         }
         /// <summary>
         /// 绘制标题
@@ -305,6 +306,7 @@ namespace ForestFirePreventionGeography
             g.DrawRectangle(Pens.Black, this.rectCruiseBtn);
             Font ft = new Font("Arial Black", 10*(frmParent.Times+1f), FontStyle.Regular);
             g.DrawString("C", ft, Brushes.Black, rectCruiseBtn.Location);
+            ft.Dispose();
         }
         /// <summary>
         /// 绘制分析按钮
@@ -317,6 +319,7 @@ namespace ForestFirePreventionGeography
             g.DrawRectangle(Pens.Black, rectAnalyzeBtn);
             Font ft = new Font("Arial Black", 10 * (frmParent.Times + 1f), FontStyle.Regular);
             g.DrawString("A", ft, Brushes.Black, rectAnalyzeBtn.Location);
+            ft.Dispose();
         }
         /// <summary>
         /// 绘制录像按钮
@@ -329,6 +332,7 @@ namespace ForestFirePreventionGeography
             g.DrawRectangle(Pens.Black, rectRecordBtn);
             Font ft = new Font("Arial Black", 10 * (frmParent.Times + 1f), FontStyle.Regular);
             g.DrawString("R", ft, Brushes.Black, rectRecordBtn.Location);
+            ft.Dispose();
 
         }
         /// <summary>
@@ -342,6 +346,7 @@ namespace ForestFirePreventionGeography
             g.DrawRectangle(Pens.Black, rectSnapBtn);
             Font ft = new Font("Arial Black", 10 * (frmParent.Times + 1f), FontStyle.Regular);
             g.DrawString("S", ft, Brushes.Black, rectSnapBtn.Location);
+            ft.Dispose();
         }
 
         /// <summary>
@@ -418,6 +423,7 @@ namespace ForestFirePreventionGeography
             pt.Offset(rect.Width / 8, 0);
             Font ft = new Font("Arial Black", 10 * (frmParent.Times + 1f), FontStyle.Regular);
             g.DrawString(nSpeed + "", ft, Brushes.Black, pt);
+            ft.Dispose();
             rect.Inflate(-2, -2);
             g.DrawRectangle(Pens.Black, rect);
         }
@@ -470,6 +476,7 @@ namespace ForestFirePreventionGeography
             {
                 g.DrawString("正常状态", ft, Brushes.Black, 0, header.rectHead.Height);
             }
+            ft.Dispose();
         }
 
         #endregion
