@@ -143,6 +143,8 @@ namespace ForestFirePreventionGeography.Control
         public void InitHawEye(FormMap frm, Bitmap miniMap, Dictionary<string, Dictionary<string, Point>> devicesPt, Size mapSize)
         {
             this.parent_frm = frm;
+            if (this.miniMap != miniMap)
+                this.miniMap.Dispose();
             this.miniMap = miniMap;
             this.mapSize = mapSize;
             Point pt = new Point();

@@ -52,6 +52,8 @@ namespace ForestFirePreventionGeography
         }
         public void SetMiniMap(Bitmap map)    // 设置小地图
         {
+            if (miniMap != map)
+                miniMap.Dispose();
             miniMap = map;
         }
         public void SetRect(Rectangle rect)    // 设置鹰眼大小位置
