@@ -215,21 +215,21 @@ namespace ForestFirePreventionGeography
             //
             // 近端矩形
             RectangleF recNear = new RectangleF(point.X - xNear * times, point.Y - xNear * times, xNear * 2 * times, xNear * 2 * times);
-            using (Pen pen = new Pen(colorDraw, 2))
-                G.DrawEllipse(pen, recNear);
+            Pen pen = new Pen(colorDraw, 2);
+            G.DrawEllipse(pen, recNear);
 
             GraphicsPath region = new GraphicsPath();
             region.AddArc(recNear, XStart, halfHorizon * 2);
 
             RectangleF recFar = new RectangleF(point.X - xFar * times, point.Y - xFar * times, xFar * 2 * times, xFar * 2 * times);
-            using (Pen pen = new Pen(colorDraw, 2))
-                G.DrawEllipse(pen, recFar);
+            G.DrawEllipse(pen, recFar);
 
             region.AddArc(recFar, XEnd, -halfHorizon * 2);
             region.CloseAllFigures();
 
             using (Brush brush = new SolidBrush(colorFill))
                 G.FillPath(brush, region);
+            pen.Dispose();
             region.Dispose();
         }
 
