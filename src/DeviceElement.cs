@@ -81,7 +81,7 @@ namespace ForestFirePreventionGeography
         private Int16 videoVertical = -30;
         private Int16 recordHorizon = 0;
         private Int16 recordVertical = 330;
-        private UInt16 zoom = 1;
+        private UInt16 zoom = 3;    // 3倍镜
         private bool isOpened = false;
         private bool isRecording = false;
         private bool isAnalyzing = false;
@@ -159,7 +159,7 @@ namespace ForestFirePreventionGeography
                 G.DrawEllipse(pen, pr);
             Rectangle re = new Rectangle(pt.X - 5, pt.Y - 5, 10, 10);
             G.FillEllipse(Brushes.Lime, re);
-            this.DrawVideoRegion(G, pt, (float)high/parent.MapScale, this.videoHorizon, this.videoVertical, 3, this.parent.Times,
+            this.DrawVideoRegion(G, pt, (float)high/parent.MapScale, this.videoHorizon, this.videoVertical, this.zoom, this.parent.Times,
                 Color.FromArgb(100, Color.Blue), Color.FromArgb(200, Color.Red));
             InitBtnRect();
             DrawOpenVideoBtn(G);
