@@ -326,11 +326,11 @@ namespace ForestFirePreventionGeography
             private Rectangle rectPro;
 
             // 开关状态
-            private bool u = false;
-            public bool IsOn { get { return u; } set { u = value; } }
+            private bool isOn = false;
+            public bool IsOn { get { return isOn; } set { isOn = value; } }
             // 播放进度
-            private int v;
-            public int nProgress { get { return v; } set { v = value; } }
+            private int progress;
+            public int nProgress { get { return progress; } set { progress = value; } }
             #endregion
             #region 重写的方法
             public Function(PlayerControl p)
@@ -431,7 +431,7 @@ namespace ForestFirePreventionGeography
 
 
                 // 进度
-                rectPro.Width = (int)(rectProgress.Width / 100f * nProgress);
+                rectPro.Width = (int)((float)rectProgress.Width / CELL * nProgress);
 
                 g.FillRectangle(Brushes.Green, rectPro);
 
