@@ -41,8 +41,8 @@ namespace ForestFirePreventionGeography
             rectMonthInfo.X = SrcPoint.X;
             rectMonthInfo.Y = SrcPoint.Y - CELLHEIGHT;
             rectCurInfo.X = SrcPoint.X;
-            rectCurInfo.Y = SrcPoint.Y + 7 * CELLHEIGHT;
-            rectCurInfo.Width = rectMonthInfo.Width = 7 * CELLWIDTH;
+            rectCurInfo.Y = SrcPoint.Y + CELLROW * CELLHEIGHT;
+            rectCurInfo.Width = rectMonthInfo.Width = CELLCOL * CELLWIDTH;
             rectCurInfo.Height = rectMonthInfo.Height = CELLHEIGHT;
 
             //
@@ -87,8 +87,8 @@ namespace ForestFirePreventionGeography
             int row = 0, col = 0;
             for (int i = 0; i < CELLNUM; i++)
             {
-                row = i / 7;
-                col = i % 7;
+                row = i / CELLCOL;
+                col = i % CELLCOL;
                 rectsCell[i] = new Rectangle();
                 rectsCell[i].Width = CELLWIDTH;
                 rectsCell[i].Height = CELLHEIGHT;
@@ -144,7 +144,7 @@ namespace ForestFirePreventionGeography
 
         private void DrawGrid(Graphics g)
         {
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < CELLCOL; i++)
             {
                 g.FillRectangle(Brushes.DarkGray, rectsCell[i]);
             }
@@ -156,7 +156,7 @@ namespace ForestFirePreventionGeography
 
         private void DrawWeekInfo(Graphics g)
         {
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < CELLCOL; i++)
             {
                 g.DrawString(weekinfo[i], Font, Brushes.Black, rectsCell[i].X + 2, rectsCell[i].Y + 2);
             }
