@@ -111,7 +111,7 @@ namespace ForestFirePreventionGeography
             mangement = new DeviceManagement(parent, area, device);
             location = mangement.Location;
             high = mangement.High;
-            _MaxRadius = (int)((float)(high * 3) / parent.MapScale);    // 3倍镜
+            _MaxRadius = (int)(high * 3 / parent.MapScale);    // 3倍镜
 
         }
 
@@ -159,7 +159,7 @@ namespace ForestFirePreventionGeography
                 G.DrawEllipse(pen, pr);
             Rectangle re = new Rectangle(pt.X - 5, pt.Y - 5, 10, 10);
             G.FillEllipse(Brushes.Lime, re);
-            this.DrawVideoRegion(G, pt, (float)high/parent.MapScale, this.videoHorizon, this.videoVertical, this.zoom, this.parent.Times,
+            this.DrawVideoRegion(G, pt, high/parent.MapScale, this.videoHorizon, this.videoVertical, this.zoom, this.parent.Times,
                 Color.FromArgb(100, Color.Blue), Color.FromArgb(200, Color.Red));
             InitBtnRect();
             DrawOpenVideoBtn(G);

@@ -58,7 +58,7 @@ namespace ForestFirePreventionGeography
         {
             PlayerControl player = new PlayerControl(parent);
             Point pt = parent.MapToClient(Location);
-            int r = (int)((float)(High * 3) * parent.Times / parent.MapScale);
+            int r = (int)(High * 3 * parent.Times / parent.MapScale);
             player.Location = new Point(pt.X + r, pt.Y - player.Height - r);
             player.Parent = parent;
             player.BringToFront();

@@ -679,7 +679,7 @@ namespace ForestFirePreventionGeography
 
             if (this.isChooseHeader)
             {
-                int directionR = (int)((float)(High * 3) * frmParent.Times / frmParent.MapScale);
+                int directionR = (int)(High * 3 * frmParent.Times / frmParent.MapScale);
                 int offLimit = 15* directionR;
                 int offsetX = e.Location.X - curMouse.X;
                 int offsetY = e.Location.Y - curMouse.Y;
@@ -894,7 +894,7 @@ namespace ForestFirePreventionGeography
             int w = Width;
             int h = Height;
 
-            int directionR = (int)((float)(High * 3) * frmParent.Times / frmParent.MapScale);
+            int directionR = (int)(High * 3 * frmParent.Times / frmParent.MapScale);
             Location = new Point(this.GetSrcPos().X - w - directionR, this.GetSrcPos().Y - h - directionR);
             Update();
             oldTimes = times;

@@ -133,8 +133,8 @@ namespace ForestFirePreventionGeography.Control
         {
             this.Invalidate();
 
-            float ratioX = (float)(rectHawVisual.X + rectHawVisual.Width / 2.0f) / this.Width;
-            float ratioY = (float)(rectHawVisual.Y + rectHawVisual.Height / 2.0f) / this.Height;
+            float ratioX = (rectHawVisual.X + rectHawVisual.Width / 2.0f) / this.Width;
+            float ratioY = (rectHawVisual.Y + rectHawVisual.Height / 2.0f) / this.Height;
 
             parent_frm.MoveMapForHawEye(ratioX, ratioY);
         }
@@ -155,8 +155,8 @@ namespace ForestFirePreventionGeography.Control
                 foreach (KeyValuePair<string, Point> dev2 in dev.Value)
                 {
                     pt = new Point();
-                    pt.X = (int)(((float)dev2.Value.X / (float)mapSize.Width) * this.Width);
-                    pt.Y = (int)(((float)dev2.Value.Y / (float)mapSize.Height) * this.Height);
+                    pt.X = (int)(((float)dev2.Value.X / mapSize.Width) * this.Width);
+                    pt.Y = (int)(((float)dev2.Value.Y / mapSize.Height) * this.Height);
                     nameDev.Add(dev2.Key, pt);
                 }
             }
@@ -166,11 +166,11 @@ namespace ForestFirePreventionGeography.Control
         {
             if (isMouseDown)
                 return;
-            float origImgScaleX = (float)rectVisual.Width / (float)rectSrcMap.Width;
-            float origImgScaleY = (float)rectVisual.Height / (float)rectSrcMap.Height;
+            float origImgScaleX = (float)rectVisual.Width / rectSrcMap.Width;
+            float origImgScaleY = (float)rectVisual.Height / rectSrcMap.Height;
 
-            float offx = (float)rectVisual.X / (float)rectSrcMap.Width;
-            float offy = (float)rectVisual.Y / (float)rectSrcMap.Height;
+            float offx = (float)rectVisual.X / rectSrcMap.Width;
+            float offy = (float)rectVisual.Y / rectSrcMap.Height;
 
             rectHawVisual.Location = new Point((int)(offx * this.Size.Width), (int)(offy * this.Size.Height));
             rectHawVisual.Size = new Size((int)(origImgScaleX * this.Size.Width), (int)(origImgScaleY * this.Size.Height));

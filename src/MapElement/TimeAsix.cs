@@ -235,7 +235,7 @@ namespace ForestFirePreventionGeography.MapElement
 
         private void ZoomCellInfo(Point pt, int oldtimes, int newtimes)
         {
-            float scalar = (float)(newtimes - oldtimes) / (float)oldtimes;
+            float scalar = (float)(newtimes - oldtimes) / oldtimes;
 
             //鼠标相对于轴起始横坐标
             int sx = pt.X + startX;
