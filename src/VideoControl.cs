@@ -103,12 +103,7 @@ namespace ForestFirePreventionGeography
         /// <param name="e"></param>
         private void frmParent_MouseMove(object sender, MouseEventArgs e)
         {
-            int offSetX = 0;
-            int offSetY = 0;
-
-            offSetX = frmParent.OffPoint.X;
-            offSetY = frmParent.OffPoint.Y;
-            this.MovePosition(offSetX, offSetY);
+            this.MovePosition(frmParent.OffPoint.X, frmParent.OffPoint.Y);
         }
 
 
@@ -805,9 +800,7 @@ namespace ForestFirePreventionGeography
 
         private Point GetSrcPos()
         {
-            Point pt = new Point();
-            pt = frmParent.MapToClient(new Point(Convert.ToInt32(Longitude), Convert.ToInt32(Latitude)));
-            return pt;
+            return frmParent.MapToClient(new Point(Convert.ToInt32(Longitude), Convert.ToInt32(Latitude)));
         }
 
 
@@ -888,14 +881,9 @@ namespace ForestFirePreventionGeography
             Width = (int)(rectSrcClient.Width * (times + 1));
             Height = (int)(rectSrcClient.Height * (times + 1));
             this.InitFuctionInfo();
-            Point ptShow = new Point();
-            ptShow.X = this.Location.X;
-            ptShow.Y = this.Location.Y;
-            int w = Width;
-            int h = Height;
 
             int directionR = (int)(High * 3 * frmParent.Times / frmParent.MapScale);
-            Location = new Point(this.GetSrcPos().X - w - directionR, this.GetSrcPos().Y - h - directionR);
+            Location = new Point(this.GetSrcPos().X - Width - directionR, this.GetSrcPos().Y - Height - directionR);
             Update();
             oldTimes = times;
         }

@@ -297,9 +297,7 @@ namespace ForestFirePreventionGeography.MapElement
 
         public int GetCursorValue()
         {
-            int index = 0;
-            index = (CursorRect.X - Location.X + startX) / cell;
-            return index;
+            return (CursorRect.X - Location.X + startX) / cell;
         }
 
     }
