@@ -101,9 +101,10 @@ namespace ForestFirePreventionGeography.Tests
         {
             VideoControl video = OpenVideo();
             Point record = BottomButton(video, 2);
+            DateTime before = DateTime.Now;
             Click(video, record.X, record.Y);
+            DateTime after = DateTime.Now;
             Assert.True(video.IsRecording);
-            DateTime start = DateTime.Now;
             Pump(1100);
             Click(video, record.X, record.Y);
             Assert.False(video.IsRecording);
@@ -111,7 +112,7 @@ namespace ForestFirePreventionGeography.Tests
             PickTodaysRecord(Device, 2);
             DateTime picked = DateTime.MinValue;
             Assert.True(Form.GetCalendarDevice(Area, Device, ref picked));
-            Assert.InRange(picked, start.AddSeconds(-1), start);
+            Assert.InRange(picked, before.AddSeconds(-1), after);    // the data file keeps the start to the second
         }
 
         [Fact]
